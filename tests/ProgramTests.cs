@@ -111,7 +111,8 @@ namespace Combo_Calculator.Tests
         {
             string json = "[" + string.Join(",", objects.Split(' ').Select(o => o.Split('=')).Select(o =>
                 o.Length == 1 ? $"{{\"object\":{o[0]}}}"
-                : $"{{\"object\":{o[0]},\"attr1\":{BitConverter.SingleToInt32Bits(float.Parse(o[1]))},\"attr2\":{BitConverter.SingleToInt32Bits(float.Parse(o[1]))}}}")) + "]";
+                : $"{{\"object\":{o[0]},\"attr1\":{Bits(o[1])},\"attr2\":{Bits(o[1])}}}")) + "]";
+            static int Bits(string k) => BitConverter.SingleToInt32Bits(float.Parse(k));
             string dir = Folder(("hints.csv", Hints), ($"set00{stage:D2}_u.json", json));
             Run(dir, $"setfile\nset00{stage:D2}\nhints\nout\n-1\nn\n");
             Assert.Equal(expected, Names(dir, "out.csv"));
