@@ -111,6 +111,7 @@ namespace Combo_Calculator
                     // Next line, please.
                     line = reader.ReadLine();
                 }
+                reader.Close();
         }
     }
 }

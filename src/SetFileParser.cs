@@ -45,6 +45,8 @@ namespace Combo_Calculator
                 && stage != 25 && stage != 26 && stage != 32 && stage != 44)
             {
                 Console.WriteLine("Error! File is not a hunting stage.");
+                setReader_s?.Close();
+                setReader_u?.Close();
                 return false;
             }
 
@@ -55,6 +57,8 @@ namespace Combo_Calculator
             catch
             {
                 Console.WriteLine("Error reading file.");
+                setReader_s?.Close();
+                setReader_u?.Close();
                 return false;
             }
 
@@ -112,6 +116,7 @@ namespace Combo_Calculator
                 // Next line, please.
                 line = hintReader.ReadLine();
             }
+            hintReader.Close();
         }
 
         private void ReadPieces(Boolean uFile)
