@@ -201,7 +201,7 @@ namespace Combo_Calculator
 
             // The low byte of rotation.y is the piece number; 255 marks an unused slot, and 2560
             // (0x0A00) puts the result in the high-byte-10 group.
-            int x = (int)obj.rotation.y % 256;
+            int pieceNumber = (int)obj.rotation.y % 256;
             // The if statements are granular and shouldn't overlap.
             switch (stage)
             {
@@ -211,54 +211,54 @@ namespace Combo_Calculator
                     if (obj.id == 36)
                         return (ConvertFloat(obj.attr2) - 1 + 1792);
                     if (((obj.id == 11) || (obj.id == 29) || ((obj.id == 30) && ((ConvertFloat(obj.attr1) == 2) || (ConvertFloat(obj.attr1) == 4)))) &&
-                        x != 255)
-                        return x + 2560;
+                        pieceNumber != 255)
+                        return pieceNumber + 2560;
                     break;
 
                 case 7:
                     if (obj.id == 14 || obj.id == 85)
                         return (int)obj.rotation.x;
-                    if (((obj.id == 32) || ((obj.id == 33) && ((ConvertFloat(obj.attr1) == 2) || (ConvertFloat(obj.attr1) == 4))) || (obj.id == 34)) && x != 255)
-                        return x + 2560;
+                    if (((obj.id == 32) || ((obj.id == 33) && ((ConvertFloat(obj.attr1) == 2) || (ConvertFloat(obj.attr1) == 4))) || (obj.id == 34)) && pieceNumber != 255)
+                        return pieceNumber + 2560;
                     break;
 
                 case 8:
-                    if ((obj.id >= 56) && (obj.id <= 58) && (x != 255))
-                        return x + 2560;
+                    if ((obj.id >= 56) && (obj.id <= 58) && (pieceNumber != 255))
+                        return pieceNumber + 2560;
                     break;
 
                 case 16:
                     if (obj.id == 84)
                         return (int)obj.rotation.x;
-                    if (((obj.id == 56) || (obj.id == 57) || (obj.id == 59) || (obj.id == 62)) && (x != 255))
-                        return x + 2560;
+                    if (((obj.id == 56) || (obj.id == 57) || (obj.id == 59) || (obj.id == 62)) && (pieceNumber != 255))
+                        return pieceNumber + 2560;
                     break;
 
                 case 18:
                     if (obj.id == 94)
                         return (int)obj.rotation.x;
-                    if (((obj.id >= 57) && (obj.id <= 59) || (obj.id == 88)) && (x != 255))
-                        return x + 2560;
+                    if (((obj.id >= 57) && (obj.id <= 59) || (obj.id == 88)) && (pieceNumber != 255))
+                        return pieceNumber + 2560;
                     break;
 
                 case 25:
-                    if (((obj.id == 55) || (obj.id == 56) || (obj.id == 59) || (obj.id == 82) || ((obj.id == 83) && ((ConvertFloat(obj.attr1) == 2) || (ConvertFloat(obj.attr1) == 4))) || (obj.id == 92)) && (x != 255))
-                        return x + 2560;
+                    if (((obj.id == 55) || (obj.id == 56) || (obj.id == 59) || (obj.id == 82) || ((obj.id == 83) && ((ConvertFloat(obj.attr1) == 2) || (ConvertFloat(obj.attr1) == 4))) || (obj.id == 92)) && (pieceNumber != 255))
+                        return pieceNumber + 2560;
                     break;
 
                 case 26:
-                    if (((obj.id >= 56) && (obj.id <= 58) || (obj.id == 79) || (obj.id == 80) || ((obj.id == 81) && ((ConvertFloat(obj.attr1) == 2) || (ConvertFloat(obj.attr1) == 4)))) && (x != 255))
-                        return x + 2560;
+                    if (((obj.id >= 56) && (obj.id <= 58) || (obj.id == 79) || (obj.id == 80) || ((obj.id == 81) && ((ConvertFloat(obj.attr1) == 2) || (ConvertFloat(obj.attr1) == 4)))) && (pieceNumber != 255))
+                        return pieceNumber + 2560;
                     break;
 
                 case 32:
-                    if (((obj.id == 56) || (obj.id == 58) || (obj.id == 60) || (obj.id == 92)) && (x != 255))
-                        return x + 2560;
+                    if (((obj.id == 56) || (obj.id == 58) || (obj.id == 60) || (obj.id == 92)) && (pieceNumber != 255))
+                        return pieceNumber + 2560;
                     break;
 
                 case 44:
-                    if (((obj.id >= 55) && (obj.id <= 58) || (obj.id >= 89) && (obj.id <= 91)) && (x != 255))
-                        return x + 2560;
+                    if (((obj.id >= 55) && (obj.id <= 58) || (obj.id >= 89) && (obj.id <= 91)) && (pieceNumber != 255))
+                        return pieceNumber + 2560;
                     break;
             }
 
