@@ -175,14 +175,14 @@ namespace Combo_Calculator
             List<PieceDistance> output = new List<PieceDistance>();
 
             // Store all of the lengths in a separate list.
-            List<double> sortPieces = new List<double>();
+            List<double> lengths = new List<double>();
             foreach (PieceDistance q in data)
-                sortPieces.Add(q.distance.length);
+                lengths.Add(q.distance.length);
             // Sort the list.
-            sortPieces.Sort();
+            lengths.Sort();
 
             // Copy the pieces to the new list in the sorted order.
-            foreach (double q in sortPieces)
+            foreach (double q in lengths)
             {
                 foreach (PieceDistance r in data)
                 {
