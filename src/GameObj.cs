@@ -4,7 +4,7 @@ namespace Combo_Calculator
 {
     /// <summary>
     /// One entry of a level JSON file; the "object" key maps to id, and only position, rotation,
-    /// attr1 and id are read by the parser.
+    /// attr1, attr2 and id are read by the parser.
     /// </summary>
     class GameObj
     {
